@@ -84,6 +84,7 @@ namespace pdfCheckApplication
                 signFile += "\\Signatures.txt";
 
                 sReport = new ReportWrite(signFile);
+                sReport.DeleteReport();
                 sReport.WriteLineToReport("SIGNATURES");
 
                 string cFile = args[0];
@@ -155,6 +156,7 @@ namespace pdfCheckApplication
                     using (File file = new File(args[fn]))
                     {
                         Document document = file.Document;
+                        pdfFile = file.Path;
                         aReport.WriteLineToReport("<?xml version=\"1.0\"?>");
                         aReport.WriteLineToReport("<dmsDocRecord>");
                         pdf.checkDocument(document);
@@ -177,6 +179,7 @@ namespace pdfCheckApplication
             using (File file = new File(filePath))
             {
                 Document document = file.Document;
+                pdfFile = file.Path;
                 // 2. Check
                 checkDocument(document);
                 //  4. Shut down!

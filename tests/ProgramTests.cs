@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace pdfCheckApplication.Tests
@@ -32,32 +34,100 @@ namespace pdfCheckApplication.Tests
             }
         }
 
+        /// <summary>
+        /// Points the program's three reports into the folder, as Main does, for a check made in
+        /// this process in a US English culture.
+        /// </summary>
+        private static void UseReports(string folder)
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Program.aReport = new ReportWrite(Path.Combine(folder, "record.TXT"));
+            Program.sReport = new ReportWrite(Path.Combine(folder, "Signatures.txt"));
+            Program.cReport = new ReportWrite(Path.Combine(folder, "Signatures.csv"));
+        }
+
+        private static string[] Lines(string folder, string name)
+        {
+            return System.IO.File.ReadAllLines(Path.Combine(folder, name));
+        }
+
+        /// <summary>
+        /// Writes a.pdf, signed at CONTHSEC, and b.pdf, signed at REVIEWER, and returns their CSV rows.
+        /// </summary>
+        private static string[] WriteTwoDrawings(string folder)
+        {
+            string certificate = TestPdf.Certificate("signer.der");
+            TestPdf.Write(Path.Combine(folder, "a.pdf"), new[] { TestPdf.Signature(TestPdf.ContHsec, certificate, "20151215100000") });
+            TestPdf.Write(Path.Combine(folder, "b.pdf"), new[] { TestPdf.Signature(TestPdf.Reviewer, certificate, "20160310090000") });
+            return new[]
+            {
+                Path.Combine(folder, "a.dgn") + ",,,,J.SMITH,12.15.15,,,,,12/6/2015 11:00:00 AM",
+                Path.Combine(folder, "b.dgn") + ",,,,,,J.SMITH,03.10.16,,,12/6/2015 11:00:00 AM",
+            };
+        }
+
+        /// <summary>
+        /// Asserts that the lines hold the given number of records, one after another.
+        /// </summary>
+        private static void AssertRecords(string[] lines, int records)
+        {
+            Assert.Equal(records * 4, lines.Length);
+            for (int i = 0; i < lines.Length; i += 4)
+            {
+                Assert.Equal("<?xml version=\"1.0\"?>", lines[i]);
+                Assert.Equal("<dmsDocRecord>", lines[i + 1]);
+                Assert.StartsWith("    <Signature>", lines[i + 2]);
+                Assert.EndsWith("</Signature>", lines[i + 2]);
+                Assert.Equal("</dmsDocRecord>", lines[i + 3]);
+            }
+        }
+
         [Fact]
         public void FolderModeWritesARecordPerDrawingAndTheSignatureSummary()
         {
             string folder = NewFolder();
-            string certificate = TestPdf.Certificate("signer.der");
-            TestPdf.Write(Path.Combine(folder, "a.pdf"), new[] { TestPdf.Signature(TestPdf.ContHsec, certificate, "20151215100000") });
-            TestPdf.Write(Path.Combine(folder, "b.pdf"), new[] { TestPdf.Signature(TestPdf.Reviewer, certificate, "20160310090000") });
+            string[] rows = WriteTwoDrawings(folder);
 
             StartProgram(folder);
+            StartProgram(folder);
 
-            foreach (string name in new[] { "a", "b" })
-            {
-                string[] record = System.IO.File.ReadAllLines(Path.Combine(folder, name + ".TXT"));
-                Assert.Equal(4, record.Length);
-                Assert.Equal("<?xml version=\"1.0\"?>", record[0]);
-                Assert.Equal("<dmsDocRecord>", record[1]);
-                Assert.StartsWith("    <Signature>", record[2]);
-                Assert.EndsWith("</Signature>", record[2]);
-                Assert.Equal("</dmsDocRecord>", record[3]);
-            }
-            string[] csv = System.IO.File.ReadAllLines(Path.Combine(folder, "Signatures.csv"));
+            AssertRecords(Lines(folder, "a.TXT"), 1);
+            AssertRecords(Lines(folder, "b.TXT"), 1);
+            string[] csv = Lines(folder, "Signatures.csv");
             Assert.Equal(3, csv.Length);
             Assert.StartsWith("FILE, CONTDES,", csv[0]);
-            Assert.Contains(Path.Combine(folder, "a.dgn") + ",,,,J.SMITH,12.15.15,,,,,12/6/2015 11:00:00 AM", csv);
-            Assert.Contains(Path.Combine(folder, "b.dgn") + ",,,,,,J.SMITH,03.10.16,,,12/6/2015 11:00:00 AM", csv);
-            Assert.Equal("SIGNATURES", System.IO.File.ReadLines(Path.Combine(folder, "Signatures.txt")).First());
+            Assert.Equal(rows, csv.Skip(1).OrderBy(row => row));
+            Assert.Single(Lines(folder, "Signatures.txt"), line => line == "SIGNATURES");
+        }
+
+        [Fact]
+        public void ListModeWritesTheRecordsIntoOneReport()
+        {
+            string folder = NewFolder();
+            string[] rows = WriteTwoDrawings(folder);
+
+            StartProgram(folder + "\\report.xml", Path.Combine(folder, "a.pdf"), Path.Combine(folder, "b.pdf"));
+
+            AssertRecords(Lines(folder, "report.xml"), 2);
+            Assert.Equal(rows, Lines(folder, "signatures.csv").Skip(1));
+        }
+
+        [Fact]
+        public void RunChecksThePathTypedIntoTheCallersReports()
+        {
+            string folder = NewFolder();
+            string drawing = Path.Combine(folder, "c.pdf");
+            TestPdf.Write(drawing, new[] { TestPdf.Signature(TestPdf.ContHsec, TestPdf.Certificate("signer.der"), "20151215100000") });
+            UseReports(folder);
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            Console.SetIn(new StringReader(drawing + "\n\n"));
+
+            new Program().Run();
+
+            Assert.StartsWith("    <Signature>", Lines(folder, "record.TXT").Single());
+            Assert.Equal(Path.Combine(folder, "c.dgn") + ",,,,J.SMITH,12.15.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
+            Assert.Contains("Finished!", output.ToString());
         }
     }
 }
