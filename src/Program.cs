@@ -470,10 +470,10 @@ namespace pdfCheckApplication
                             if ( t.Keys.Contains(PdfName.Type))
                             {
                                 string sigContents =t.Resolve(PdfName.Contents).ToString();
-                                // Contents of more than 90 characters skip the certificate parse:
-                                // the name comes only from /Name, and no line goes to the
-                                // signatures detail file.
-                                if (sigContents.Length >  90)
+                                // Contents under 90 characters hold no certificate: the name
+                                // comes only from /Name, and no line goes to the signatures
+                                // detail file. Longer ones are read with Cert.
+                                if (sigContents.Length <  90)
                                 {
                                     //date
                                     if (sigDate[1] == '/')
@@ -485,7 +485,7 @@ namespace pdfCheckApplication
                                     // For example, "12/31/2015" becomes "12/31/15" and then
                                     // "12.31.15".
                                     if (sigDatum[4] == '/')
-                                        sigDatum = sigDatum.Substring(0, 3) + "0" + sigDatum.Substring(3, 3) + sigDatum.Substring(7, 2);
+                                        sigDatum = sigDatum.Substring(0, 3) + "0" + sigDatum.Substring(3, 2) + sigDatum.Substring(7, 2);
                                     else
                                         sigDatum = sigDatum.Substring(0, 6) + sigDatum.Substring(8, 2);
                                     sigDatum = sigDatum.Substring(0, 2) + "." + sigDatum.Substring(3, 2) + "." + sigDatum.Substring(6, 2);
@@ -540,7 +540,7 @@ namespace pdfCheckApplication
                                         sigDatum = sigDate;
 
                                     if (sigDatum[4] == '/')
-                                        sigDatum = sigDatum.Substring(0, 3) + "0" + sigDatum.Substring(3, 3) + sigDatum.Substring(7, 2);
+                                        sigDatum = sigDatum.Substring(0, 3) + "0" + sigDatum.Substring(3, 2) + sigDatum.Substring(7, 2);
                                     else
                                         sigDatum = sigDatum.Substring(0, 6) + sigDatum.Substring(8, 2);
                                     sigDatum = sigDatum.Substring(0, 2) + "." + sigDatum.Substring(3, 2) + "." + sigDatum.Substring(6, 2);

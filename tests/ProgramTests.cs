@@ -52,6 +52,24 @@ namespace pdfCheckApplication.Tests
         }
 
         /// <summary>
+        /// Writes drawing.pdf with the pages given and checks it in this process, as Main does.
+        /// Returns the folder that holds the reports.
+        /// </summary>
+        private static string CheckDocument(params string[][] pages)
+        {
+            string folder = NewFolder();
+            string drawing = Path.Combine(folder, "drawing.pdf");
+            TestPdf.Write(drawing, pages);
+            UseReports(folder);
+            using (org.pdfclown.files.File file = new org.pdfclown.files.File(drawing))
+            {
+                Program.pdfFile = file.Path;
+                new Program().checkDocument(file.Document);
+            }
+            return folder;
+        }
+
+        /// <summary>
         /// Writes a.pdf, signed at CONTHSEC, and b.pdf, signed at REVIEWER, and returns their CSV rows.
         /// </summary>
         private static string[] WriteTwoDrawings(string folder)
@@ -128,6 +146,81 @@ namespace pdfCheckApplication.Tests
             Assert.StartsWith("    <Signature>", Lines(folder, "record.TXT").Single());
             Assert.Equal(Path.Combine(folder, "c.dgn") + ",,,,J.SMITH,12.15.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
             Assert.Contains("Finished!", output.ToString());
+        }
+    
+        private const string SignedDocMdp = " /Reference [ << /Type /SigRef /TransformMethod /DocMDP /TransformParams << /Type /TransformParams /P ";
+
+        [Theory]
+        [InlineData("signer.der", SignedDocMdp + "3 /V /1.2 >> >> ]", "OK%TIP%p1: John Smith%44 12/5/2015%44 Acme Engineering%44 GlobalSign")]
+        [InlineData("signer.der", SignedDocMdp + "2 /V /1.2 >> >> ]",
+            "[r]Locked%TIP%ERROR - signature does not allow MarkUp%10p1: John Smith%44 12/5/2015%44 Acme Engineering%44 GlobalSign")]
+        [InlineData("signer.der", " /Reference [ << /Type /SigRef /TransformMethod /UR3 >> ]",
+            "[r]Not Certified%TIP%ERROR - signature is not certifiedp1: John Smith%44 12/5/2015%44 Acme Engineering%44 GlobalSign")]
+        [InlineData("signer.der", "", "[r]Invalid%TIP%INVALID not certified%10p1 John Smith%44 12/5/2015%44 Acme Engineering%44 GlobalSign Test CA")]
+        [InlineData("unknown-issuer.der", SignedDocMdp + "3 /V /1.2 >> >> ]",
+            "[r]Invalid%TIP%INVALID  p1 John Smith%44 12/5/2015%44 Acme Engineering%44 John Smith (unrecognised Issuer)")]
+        public void CheckDocumentJudgesTheSignatureCertificate(string certificate, string reference, string status)
+        {
+            string folder = CheckDocument(new[] { TestPdf.Signature(TestPdf.ContHsec, TestPdf.Certificate(certificate), more: reference) });
+
+            Assert.Equal("    <Signature>" + status + "</Signature>", Lines(folder, "record.TXT").Single());
+            string drawing = Path.Combine(folder, "drawing.dgn");
+            Assert.Equal(drawing + ",,,,J.SMITH,12.05.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
+            string[] detail = Lines(folder, "Signatures.txt");
+            Assert.Equal(2, detail.Length);
+            Assert.StartsWith(drawing + ",John Smith,12.05.15,john.smith@acme.example,", detail[1]);
+            Assert.EndsWith(",CONTHSEC", detail[1]);
+        }
+
+        [Fact]
+        public void CheckDocumentTakesTheNameAloneFromAShortContents()
+        {
+            string folder = CheckDocument(new[] { TestPdf.Signature(TestPdf.ContHsec, "<3082>") });
+
+            Assert.Equal("    <Signature>[r]Not Found%TIP%</Signature>", Lines(folder, "record.TXT").Single());
+            Assert.Equal(Path.Combine(folder, "drawing.dgn") + ",,,,J.SMITH,12.05.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
+            Assert.Equal(",", Lines(folder, "Signatures.txt").Single());
+        }
+
+        [Fact]
+        public void CheckDocumentReportsASignatureInARevisionBlock()
+        {
+            string folder = CheckDocument(new[] { TestPdf.Signature("990 13 1010 33", TestPdf.Certificate("signer.der")) });
+
+            Assert.Equal(Path.Combine(folder, "drawing.dgn") + ",,,,,,,,,,ERROR REVBLOCK 0 CONTAINS ELEC SIG , J.SMITH,12.05.15,12/6/2015 11:00:00 AM",
+                Lines(folder, "Signatures.csv").Single());
+        }
+
+        [Fact]
+        public void CertReadsTheCertificateFieldsAndRefusesOtherBytes()
+        {
+            Cert cert = new Cert(TestPdf.Certificate("signer.der"));
+
+            Assert.True(cert.LoadedOk);
+            Assert.Equal(new[] { "GlobalSign Test CA", "John Smith", "Acme Engineering", "john.smith@acme.example" },
+                new[] { cert.issuerCN, cert.subjectCN, cert.subjectO, cert.subjectE });
+            Assert.False(new Cert("<3082>").LoadedOk);
+        }
+
+        [Theory]
+        [InlineData("Smith, John", "J.SMITH")]
+        [InlineData("John Smith", "J.SMITH")]
+        [InlineData("Smith JA", "J.A.SMITH")]
+        [InlineData("(John Smith)", "J.SMITH")]
+        [InlineData("", "")]
+        public void ResolveNameGivesTheInitialAndSurname(string name, string resolved)
+        {
+            Assert.Equal(resolved, new Program().ResolveName(name));
+        }
+
+        [Theory]
+        [InlineData(600.0, 58.0, 1)]
+        [InlineData(300.0, 10.0, 10)]
+        [InlineData(550.0, 30.0, 6)]
+        [InlineData(10.0, 10.0, 0)]
+        public void IdentifyFieldFindsTheRegionOfAMidpoint(double x, double y, int field)
+        {
+            Assert.Equal(field, new Program().IdentifyField(x, y));
         }
     }
 }
