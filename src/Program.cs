@@ -199,6 +199,8 @@ namespace pdfCheckApplication
                 // A separator line marks the start of each document in the signature detail file.
                 sReport.WriteLineToReport(",");
                 bool sigFound = CheckForSignature(document);
+                CheckForAnnotations(document);
+                CheckPageSizes(document);
             }
             catch (Exception e)
             {
@@ -726,11 +728,6 @@ namespace pdfCheckApplication
                             if (annotationStatus.Length < 5)
                             {
                                 annotationStatus = "[r]Comments%TIP%PDF" + " must be flatttened%10Comments on p";
-
-                                if (annotationFailures.Length > 0)
-                                    annotationFailures = annotationFailures + "%44" + page.Number.ToString();
-                                else
-                                    annotationFailures = page.Number.ToString();
                             }
 
                             result = false;

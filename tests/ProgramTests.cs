@@ -89,14 +89,16 @@ namespace pdfCheckApplication.Tests
         /// </summary>
         private static void AssertRecords(string[] lines, int records)
         {
-            Assert.Equal(records * 4, lines.Length);
-            for (int i = 0; i < lines.Length; i += 4)
+            Assert.Equal(records * 6, lines.Length);
+            for (int i = 0; i < lines.Length; i += 6)
             {
                 Assert.Equal("<?xml version=\"1.0\"?>", lines[i]);
                 Assert.Equal("<dmsDocRecord>", lines[i + 1]);
                 Assert.StartsWith("    <Signature>", lines[i + 2]);
                 Assert.EndsWith("</Signature>", lines[i + 2]);
-                Assert.Equal("</dmsDocRecord>", lines[i + 3]);
+                Assert.Equal("    <Annotation>OK</Annotation>", lines[i + 3]);
+                Assert.Equal("    <PageSize>33.11\"x23.38\"</PageSize>", lines[i + 4]);
+                Assert.Equal("</dmsDocRecord>", lines[i + 5]);
             }
         }
 
@@ -143,7 +145,7 @@ namespace pdfCheckApplication.Tests
 
             new Program().Run();
 
-            Assert.StartsWith("    <Signature>", Lines(folder, "record.TXT").Single());
+            Assert.StartsWith("    <Signature>", Lines(folder, "record.TXT")[0]);
             Assert.Equal(Path.Combine(folder, "c.dgn") + ",,,,J.SMITH,12.15.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
             Assert.Contains("Finished!", output.ToString());
         }
@@ -163,7 +165,7 @@ namespace pdfCheckApplication.Tests
         {
             string folder = CheckDocument(new[] { TestPdf.Signature(TestPdf.ContHsec, TestPdf.Certificate(certificate), more: reference) });
 
-            Assert.Equal("    <Signature>" + status + "</Signature>", Lines(folder, "record.TXT").Single());
+            Assert.Equal("    <Signature>" + status + "</Signature>", Lines(folder, "record.TXT")[0]);
             string drawing = Path.Combine(folder, "drawing.dgn");
             Assert.Equal(drawing + ",,,,J.SMITH,12.05.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
             string[] detail = Lines(folder, "Signatures.txt");
@@ -177,7 +179,7 @@ namespace pdfCheckApplication.Tests
         {
             string folder = CheckDocument(new[] { TestPdf.Signature(TestPdf.ContHsec, "<3082>") });
 
-            Assert.Equal("    <Signature>[r]Not Found%TIP%</Signature>", Lines(folder, "record.TXT").Single());
+            Assert.Equal("    <Signature>[r]Not Found%TIP%</Signature>", Lines(folder, "record.TXT")[0]);
             Assert.Equal(Path.Combine(folder, "drawing.dgn") + ",,,,J.SMITH,12.05.15,,,,,12/6/2015 11:00:00 AM", Lines(folder, "Signatures.csv").Single());
             Assert.Equal(",", Lines(folder, "Signatures.txt").Single());
         }
@@ -189,6 +191,30 @@ namespace pdfCheckApplication.Tests
 
             Assert.Equal(Path.Combine(folder, "drawing.dgn") + ",,,,,,,,,,ERROR REVBLOCK 0 CONTAINS ELEC SIG , J.SMITH,12.05.15,12/6/2015 11:00:00 AM",
                 Lines(folder, "Signatures.csv").Single());
+        }
+
+        [Fact]
+        public void CheckDocumentListsThePagesWithComments()
+        {
+            string folder = CheckDocument(
+                new[]
+                {
+                    "<< /Type /Annot /Subtype /Link /Rect [10 10 20 20] >>",
+                    TestPdf.Signature(TestPdf.ContHsec, TestPdf.Certificate("signer.der")),
+                    "<< /Type /Annot /Subtype /Widget /FT /Tx /T (Text1) /Rect [30 30 40 40] >>",
+                },
+                new[] { "<< /Type /Annot /Subtype /Text /Rect [50 50 60 60] >>" });
+
+            Assert.Equal("    <Annotation>[r]Comments%TIP%PDF must be flatttened%10Comments on p1%442</Annotation>",
+                Lines(folder, "record.TXT")[1]);
+        }
+
+        [Fact]
+        public void CheckDocumentFindsADrawingAlreadyStamped()
+        {
+            string folder = CheckDocument(new[] { "<< /Type /Annot /Subtype /Square /Rect [50 50 60 60] >>" });
+
+            Assert.Equal("    <Annotation>Already Stamped</Annotation>", Lines(folder, "record.TXT")[1]);
         }
 
         [Fact]
