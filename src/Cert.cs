@@ -92,6 +92,9 @@ namespace pdfCheckApplication
             if (n > -1)
             {
                 p = certData.IndexOf(",", n);
+                // A quoted value may hold commas: it runs to its closing quote, which is left off.
+                if (certData[n + key.Length] == '"')
+                    p = certData.IndexOf("\",", n);
                 return certData.Substring(n + key.Length, p - n - key.Length);
             }
             else

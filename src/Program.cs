@@ -382,7 +382,7 @@ namespace pdfCheckApplication
                     {
                        if (lastSpc==0)
                        {
-                           lastSpc=i-1;
+                           lastSpc=i;
                        }
                     
                     }

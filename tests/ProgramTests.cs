@@ -225,12 +225,15 @@ namespace pdfCheckApplication.Tests
             Assert.True(cert.LoadedOk);
             Assert.Equal(new[] { "GlobalSign Test CA", "John Smith", "Acme Engineering", "john.smith@acme.example" },
                 new[] { cert.issuerCN, cert.subjectCN, cert.subjectO, cert.subjectE });
+            Cert quoted = new Cert(TestPdf.Certificate("quoted-names.der"));
+            Assert.Equal(new[] { "Smith, John", "Acme, Inc." }, new[] { quoted.subjectCN, quoted.subjectO });
             Assert.False(new Cert("<3082>").LoadedOk);
         }
 
         [Theory]
         [InlineData("Smith, John", "J.SMITH")]
         [InlineData("John Smith", "J.SMITH")]
+        [InlineData("John Smith Jr", "J.SMITH")]
         [InlineData("Smith JA", "J.A.SMITH")]
         [InlineData("(John Smith)", "J.SMITH")]
         [InlineData("", "")]
