@@ -467,7 +467,7 @@ namespace pdfCheckApplication
                                 sigName = "XXXX";
                             }
 
-                            string name58 = ResolveName(sigName);
+                            string resolvedName = ResolveName(sigName);
 
                             if ( t.Keys.Contains(PdfName.Type))
                             {
@@ -507,7 +507,7 @@ namespace pdfCheckApplication
                                 // wFld is at most 13, well inside the 24 slots. Slot 0 receives
                                 // unmatched signatures but is overwritten with the modification
                                 // date before the row is written.
-                                arReportValues[wFld] = name58.ToUpper();
+                                arReportValues[wFld] = resolvedName.ToUpper();
                                 // Each signing field carries its own date column, so the date is
                                 // filed next to the name it belongs to.
                                 if (wFld==iCONTHSEC)
@@ -529,7 +529,7 @@ namespace pdfCheckApplication
                                     if (subjectCNi>0)
                                         subjectCN =  c.subjectCN.Substring(0,1)+"." + c.subjectCN.Substring(subjectCNi+1, c.subjectCN.Length-subjectCNi-1);
 
-                                    subjectCN = name58;
+                                    subjectCN = resolvedName;
 
                                     if (iof <= 0)
                                         iof = 9;
