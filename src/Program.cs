@@ -432,7 +432,7 @@ namespace pdfCheckApplication
             {
                 Annotation annotation = page.Annotations[counter];
                 string type = annotation.GetType().Name;
-                Field field = Field.Wrap(((PdfObject)(((PdfObjectWrapper)page.Annotations[counter]).BaseObject)).Reference);
+                Field field = Field.Wrap(page.Annotations[counter].BaseObject.Reference);
                 if (field != null)
                 {
                     if (field.Name.Contains("Signature") )
@@ -707,7 +707,7 @@ namespace pdfCheckApplication
                 for (int counter = 0; counter < page.Annotations.Count; counter++)
                 {
                     Annotation annotation = page.Annotations[counter];
-                    Field field = Field.Wrap(((PdfObject)(((PdfObjectWrapper)page.Annotations[counter]).BaseObject)).Reference);
+                    Field field = Field.Wrap(page.Annotations[counter].BaseObject.Reference);
                     if (field != null)
                     {
                         string type = page.Annotations[counter].GetType().Name;
