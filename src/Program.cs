@@ -52,7 +52,6 @@ namespace pdfCheckApplication
         int iRev2BELDEVIA = 12;
         int iRev3BELDEVIA = 13;
 
-        private List<String> pageLabels;
         [System.Runtime.InteropServices.DllImport("kernel32.dll")]
         private static extern IntPtr GetConsoleWindow();
 
@@ -408,7 +407,6 @@ namespace pdfCheckApplication
         public bool CheckForSignature(Document document)
         {
             bool result = true;
-            bool sif;
             int gotSig = 0;
             // Status stays "[r]Not Found" until the first valid certificate sets "OK". Later error
             // branches overwrite it, so the last error seen is reported.
@@ -619,7 +617,6 @@ namespace pdfCheckApplication
                                             // second rewrites the text so far with a "1. " prefix.
                                             if (gotSig == 1)
                                             {
-                                                sif = true;
                                                 legend = "INVALID not certified%10p" + page.Number.ToString() + " " + c.subjectCN + "%44 " + sigDate + "%44 " +
                                                                  c.subjectO + "%44 " + c.issuerCN;
                                                 
