@@ -179,9 +179,7 @@ namespace pdfCheckApplication
             {
                 Document document = file.Document;
                 pdfFile = file.Path;
-                // 2. Check
                 checkDocument(document);
-                //  4. Shut down!
                 Console.WriteLine("Finished!");
             }
             Console.ReadLine();                
@@ -416,7 +414,6 @@ namespace pdfCheckApplication
             string SigDate="";
             string sigDatum = "";
 
-            //OUTPUTPART
             string[] arReportValues = {"","","","","",
                                     "","","","","", "","" ,"" ,"" ,"" ,"" ,"" ,"" ,"","",
                                     "","","",""};
